@@ -18,7 +18,6 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) =>
             a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override string ToString() => name;
 
         public static void Destroy(Object obj)
         {
@@ -142,7 +141,6 @@ namespace UnityEngine
     public class AsyncOperation
     {
         internal Task task;
-        public bool isDone => task.IsCompleted;
     }
 
     public class Transform : Component, IEnumerable

@@ -128,7 +128,7 @@ namespace UnityEngine
             foreach (Transform child in t) Print(text, child.gameObject, indent + "  ");
         }
 
-        static bool Runs(Behaviour b) => b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.dying && !b.destroyed;
+        static bool Runs(Behaviour b) => b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.dying;
 
         static void Awake(Behaviour b)
         {

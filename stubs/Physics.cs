@@ -81,7 +81,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform;
-        public float distance;
     }
 
     public static class Physics
@@ -100,7 +99,7 @@ namespace UnityEngine
                 foreach (Collider c in boxes)
                     if (c.Touches(origin + dir * d, radius))
                     {
-                        hitInfo = new RaycastHit { transform = c.transform, distance = d };
+                        hitInfo = new RaycastHit { transform = c.transform };
                         return true;
                     }
             hitInfo = default;

@@ -62,7 +62,7 @@ public sealed class GameTests : IDisposable
     [Fact]
     public void Walking_speeds_up_turns_to_face_the_way_and_animates()
     {
-        float first = Frame(OntoPlatform.Split("; hold D")[0] + "; hold LeftArrow; frames 10", "Player", 0);
+        float first = Frame("button PLAY; frames 2; hold LeftArrow; frames 10", "Player", 0);
         float second = Frame("frames 10", "Player", 0);
         Assert.True(second - first < first, "the second ten frames cover more ground");
         Assert.Contains("facing -90 isWalking=True", Run("show"));
