@@ -18,7 +18,7 @@ public static class Scenes
             Box("RedWall", new Vector3(-8, 1, 0), new Vector3(1, 2, 4), material: "Red");
             Box("RedOverlapFix", new Vector3(-8, 1, 0), new Vector3(0.9f, 1.9f, 3.9f), trigger: true).AddComponent<RGB_OverlapFix>();
         }, false);
-        Host.AddScene("Level1_Green", () => Box("GreenWall", new Vector3(-4, 1, -8), new Vector3(4, 2, 1), material: "Green"), false);
+        Host.AddScene("Level1_Green", () => Box("GreenWall", new Vector3(-4, 1, -8), new Vector3(4, 2, 1), "Main_level", material: "Green"), false);
         Host.AddScene("Level1_Blue", () => Box("BlueWall", new Vector3(4, 1, -8), new Vector3(4, 2, 1), material: "Blue"), false);
         Host.Start();
     }

@@ -92,15 +92,16 @@ public class LevelStreaming_cs : MonoBehaviour
             {
                 headlines[i].gameObject.SetActive(isActive);
             }
-            
-            // Assegna il materiale solo all'headline attiva a tutti i GameObjects con tag "Main_level"
-            if (isActive && headlines[i].material != null)
-            {
-                ApplyMaterialToTaggedObjects(headlines[i].material);
-            }
 
             // Headline 0 e 1 disabilitano la propria scena; headline 2 la riabilita
             SetSceneRootsActive(i, !isActive);
+        }
+
+        // Assegna il materiale solo all'headline attiva a tutti i GameObjects con tag "Main_level"
+        // (dopo il ciclo, quando le scene delle altre headline sono di nuovo attive)
+        if (currentIndex < headlines.Length && headlines[currentIndex].material != null)
+        {
+            ApplyMaterialToTaggedObjects(headlines[currentIndex].material);
         }
     }
 

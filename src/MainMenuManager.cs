@@ -145,6 +145,8 @@ public class MainMenuManager : MonoBehaviour
         // This stops every coroutine on this component, and the stats animation is the only one it
         // starts.
         StopAllCoroutines(); // Interrompe l'animazione se premuto a metà
+        // Stopped early, the animation never resets the flag, so it is reset here.
+        if (SimpleGameManager.Instance != null) SimpleGameManager.Instance.GameJustCompleted = false;
         if (completionPopup != null) 
         {
             completionPopup.SetActive(false);

@@ -62,6 +62,8 @@ public class SimpleCubeMovement : MonoBehaviour
 
     // Platform Tracking
     private Transform _activePlatform;
+    // The platform was found by the collision backup alone, so each move looks for it again.
+    private bool _platformFromCollision;
     private Vector3 _activePlatformLocalPoint;
     private Vector3 _activePlatformGlobalPoint;
     private Quaternion _activePlatformLocalRotation;
@@ -200,6 +202,8 @@ public class SimpleCubeMovement : MonoBehaviour
 
     void Jump()
     {
+        // A jump still animating is stopped, so its end doesn't clear isJumping during this one.
+        StopAllCoroutines();
         StartCoroutine(WaitTimeJump());
     }
 
@@ -225,6 +229,7 @@ public class SimpleCubeMovement : MonoBehaviour
             }
         }
 
+        if (_platformFromCollision) _activePlatform = null;
         _controller.Move(velocity);
 
         // The platform reference points are taken again after moving, so the next frame measures
@@ -252,13 +257,15 @@ public class SimpleCubeMovement : MonoBehaviour
                     _activePlatformGlobalPoint = transform.position;
                     _activePlatformLocalRotation = Quaternion.Inverse(_activePlatform.rotation) * transform.rotation;
                     _activePlatformGlobalRotation = transform.rotation;
+                    _platformFromCollision = false;
                     return;
                 }
             }
         }
         
-        // Standing on anything else, or leaving the ground, clears the platform.
-        _activePlatform = null;
+        // Standing on anything else, or leaving the ground, clears the platform, unless this move's
+        // collision found it.
+        if (!_controller.isGrounded || !_platformFromCollision) _activePlatform = null;
     }
 
     void OnControllerColliderHit(ControllerColliderHit hit)
@@ -272,6 +279,7 @@ public class SimpleCubeMovement : MonoBehaviour
              _activePlatformGlobalPoint = transform.position;
              _activePlatformLocalRotation = Quaternion.Inverse(_activePlatform.rotation) * transform.rotation;
              _activePlatformGlobalRotation = transform.rotation;
+             _platformFromCollision = true;
         }
     }
 	

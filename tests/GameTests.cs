@@ -122,6 +122,17 @@ public sealed class GameTests : IDisposable
     }
 
     [Fact]
+    public void On_the_platform_edge_that_only_the_collision_finds_the_player_is_carried_from_the_landing()
+    {
+        Run("button PLAY; frames 62; hold D; hold W; frames 2; release W; frames 26; release D; frames 262; press Space; frames 12");
+        string landed = Until(s => At(s, "Player")[1] < 1.501f);
+        string later = Run("frames 10; show");
+        float lag = At(later, "Player")[0] - At(landed, "Player")[0] - (At(later, "MovingPlatform")[0] - At(landed, "MovingPlatform")[0]);
+        Assert.InRange(lag, -0.012f, 0.012f);
+        Assert.Equal(1.5f, At(later, "Player")[1], 2);
+    }
+
+    [Fact]
     public void The_Deadly_block_freezes_flashes_and_drags_the_player_back_then_restores_all()
     {
         Run("button PLAY; frames 2; hold S");
@@ -161,7 +172,8 @@ public sealed class GameTests : IDisposable
         Assert.Null(Line(green, "MaskRed"));
         Assert.Null(Line(green, "GreenWall"));
         Assert.NotNull(Line(green, "RedWall"));
-        Assert.Contains("material=Blue", Line(Run("click left; frames 1; click left; frames 1; show"), "Ground"));
+        Assert.Contains("material=Red", Line(Run("click left; frames 1; show"), "GreenWall"));
+        Assert.Contains("material=Blue", Line(Run("click left; frames 1; show"), "Ground"));
         Assert.Contains("material=Red", Line(Run("click right; frames 1; show"), "Ground"));
         Assert.StartsWith("scene Level1_Red ", Run("button Button_LoadScene; frames 1; show"));
     }
