@@ -10,7 +10,6 @@ using UnityEngine;
 public class SimpleCubeMovement : MonoBehaviour
 {
     [Header("Settings")]
-    [Header("Settings")]
     [Tooltip("Velocità di camminata (WalkSpeed)")]
     [SerializeField] private float WalkSpeed = 6f;
     [Tooltip("Velocità di corsa (RunSpeed)")]
