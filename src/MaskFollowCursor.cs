@@ -38,8 +38,8 @@ public class MaskFollowCursor : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.E))
         {
             // Doubling has no upper limit.
-            MaskImage.transform.localScale *= 2f;
-            MaskOutline.transform.localScale *= 2f;
+            MaskImage.transform.localScale *= ScaleMultiplier;
+            MaskOutline.transform.localScale *= ScaleMultiplier;
         }
 
         // Tasto 'Q': Diminuisce scala (:2)
